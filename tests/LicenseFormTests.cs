@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Windows.Forms;
 using Profile.NET;
 using Xunit;
@@ -8,21 +7,12 @@ namespace Tests
 {
 	public class LicenseFormTests
 	{
-		public LicenseFormTests()
-		{
-			// The program reads the device's \windows\license.txt; Mono opens it by that name in the
-			// working folder.
-			Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
-			File.Copy("license.txt", "\\windows\\license.txt", true);
-		}
-
 		[Fact]
 		public void LicenceIsShownAndDeclineEndsOnlyAfterYes()
 		{
 			using (MessageBoxes boxes = new MessageBoxes(DialogResult.No, DialogResult.Yes))
 			{
-				LicenseForm form = new LicenseForm();
-				form.Show();
+				LicenseForm form = Page.Licence();
 				Assert.Equal("Договор", form.Text);
 				Assert.StartsWith("Лицензионный договор", Page.All(form)[1].Text);
 				Page.Find<Button>(form, "Принимаю");
@@ -33,6 +23,26 @@ namespace Tests
 				Assert.True(form.IsDisposed);
 				Assert.Equal(new[] { "Регистрация не может быть продолжена. Вы уверены?", "Регистрация не может быть продолжена. Вы уверены?" }, boxes.Texts);
 			}
+		}
+
+		[Fact]
+		public void AcceptReadsTheImeiOrElseTheDeviceId()
+		{
+			Environment.SetEnvironmentVariable("DEVICE_ID", "0102030405060708090A0B0C0D0E0F10");
+			NumberForm number = Page.Accept("356938035643809");
+			Assert.Equal("356938035643809", number.IMEI);
+			Assert.Equal("Номер телефона", number.Text);
+			Assert.True(number.Visible);
+			Assert.False(number.MForm.Visible);
+
+			// No phone line: the id that KernelIoControl gives, its first 10 bytes as the dashed prefix.
+			number = Page.Accept(null);
+			Assert.Equal("04030201-0605-0807-0A09-0B0C0D0E0F10", number.IMEI);
+			Assert.True(number.Visible);
+
+			Environment.SetEnvironmentVariable("DEVICE_ID", null);
+			number = Page.Accept(null);
+			Assert.Null(number.IMEI);
 		}
 	}
 }

@@ -123,6 +123,7 @@ namespace Profile.NET
 			this.StateBox.Items.Add("Великобритания");
 			this.StateBox.Location = new System.Drawing.Point(82, 8);
 			this.StateBox.Size = new System.Drawing.Size(144, 22);
+			this.StateBox.SelectedIndexChanged += new System.EventHandler(this.comboBox1_SelectedIndexChanged);
 			// 
 			// label2
 			// 
@@ -150,6 +151,8 @@ namespace Profile.NET
 			this.NumberBox.MaxLength = 7;
 			this.NumberBox.Size = new System.Drawing.Size(56, 21);
 			this.NumberBox.WordWrap = false;
+			this.NumberBox.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.NumberBox_KeyPress_1);
+			this.NumberBox.GotFocus += new System.EventHandler(this.NumberBox_GotFocus);
 			// 
 			// label1
 			// 
