@@ -7,24 +7,21 @@ using System.Windows.Forms;
 namespace Tests
 {
 	/// <summary>
-	/// Answers the program's message boxes from a timer while they are shown, as a user would: a
-	/// Yes/No box gets the next of the given answers, any other box OK. Keeps the texts shown.
+	/// Answers the program's message boxes while they are shown, as a user would: a Yes/No box gets
+	/// the next of the given answers, any other box OK. Keeps the texts shown.
 	/// </summary>
-	class MessageBoxes : IDisposable
+	class MessageBoxes
 	{
 		public readonly List<string> Texts = new List<string>();
 		readonly Queue<DialogResult> answers;
-		readonly Timer timer = new Timer();
 
 		public MessageBoxes(params DialogResult[] answers)
 		{
 			this.answers = new Queue<DialogResult>(answers);
-			timer.Interval = 50;
-			timer.Tick += Answer;
-			timer.Start();
 		}
 
-		void Answer(object sender, EventArgs e)
+		// Called by a timer of the program's thread.
+		public void Answer(object sender, EventArgs e)
 		{
 			foreach (Form f in new ArrayList(Application.OpenForms))
 			{
@@ -32,18 +29,14 @@ namespace Tests
 					continue;
 				Texts.Add((string)Field(f, "msgbox_text"));
 				bool yesNo = (MessageBoxButtons)Field(f, "msgbox_buttons") == MessageBoxButtons.YesNo;
-				f.DialogResult = yesNo ? answers.Dequeue() : DialogResult.OK;
+				// A question that the test did not expect is cancelled.
+				f.DialogResult = !yesNo ? DialogResult.OK : (answers.Count > 0) ? answers.Dequeue() : DialogResult.Cancel;
 			}
 		}
 
 		static object Field(Form f, string name)
 		{
 			return f.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
-		}
-
-		public void Dispose()
-		{
-			timer.Dispose();
 		}
 	}
 }
