@@ -8,6 +8,7 @@ namespace Tests
 	public class NumberFormTests
 	{
 		const string Imei = "356938035643809";
+		const string Leave = "Вы уверены, что хотите выйти? Регистрация не завершена.";
 		const string CannotGoOn = "Невозможно продолжить регистрацию. Нажмите \"ok\" для выхода.";
 
 		[Fact]
@@ -78,6 +79,30 @@ namespace Tests
 					Assert.StartsWith(refusals[i], boxes.Texts[0]);
 				}
 			}
+		}
+
+		[Fact]
+		public void LeavingAsksOnce()
+		{
+			MessageBoxes boxes = new MessageBoxes(DialogResult.No, DialogResult.Yes, DialogResult.No, DialogResult.Yes);
+			Page.Run(boxes, delegate
+			{
+				NumberForm form = Page.Accept(Imei);
+				Page.Click(form, "Выход");
+				Assert.True(form.Visible);
+				Page.Click(form, "Выход");
+				Assert.True(form.IsDisposed);
+			});
+			// The close box
+			Page.Run(boxes, delegate
+			{
+				NumberForm form = Page.Accept(Imei);
+				form.Close();
+				Assert.True(form.Visible);
+				form.Close();
+				Assert.True(form.IsDisposed);
+			});
+			Assert.Equal(new[] { Leave, Leave, Leave, Leave }, boxes.Texts);
 		}
 
 		[Fact]

@@ -183,7 +183,7 @@ namespace Profile.NET
 			this.Controls.Add(this.dtnNext);
 			this.Menu = this.mainMenu1;
 			this.Text = "Номер телефона";
-			this.Closing += new System.ComponentModel.CancelEventHandler(this.NumberForm_Closing);
+			this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.NumberForm_Closing);
 			this.Load += new System.EventHandler(this.NumberForm_Load);
 
 		}
@@ -451,8 +451,10 @@ namespace Profile.NET
 			e.Handled=true;
 		}
 
-		private void NumberForm_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+		private void NumberForm_Closing(object sender, System.Windows.Forms.FormClosingEventArgs e)
 		{
+				// Application.Exit() closes every form: the program ends, the user is not asked.
+				if(e.CloseReason == CloseReason.ApplicationExitCall) return;
 				DialogResult dr = MessageBox.Show("Вы уверены, что хотите выйти? Регистрация не завершена.",
 					"",
 					MessageBoxButtons.YesNo,
