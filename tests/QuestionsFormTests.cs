@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Windows.Forms;
 using Profile.NET;
@@ -67,7 +68,7 @@ namespace Tests
 			});
 			Assert.Equal(new[] { "Ошибка при соединении с сервером.", "Ошибка при соединении с сервером", "Ошибка при соединении с сервером" }, boxes.Texts);
 
-			string data = Path.Combine(Path.GetTempPath(), "bad-survey");
+			string data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bad-survey");
 			Directory.CreateDirectory(data);
 			File.WriteAllText(Path.Combine(data, "questions.xml"), "Service unavailable");
 			using (Servers servers = new Servers(data))
