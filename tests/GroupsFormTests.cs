@@ -14,18 +14,18 @@ namespace Tests
 				string regUrl = Page.RegUrl("356938035643809");
 				Page.Run(boxes, delegate
 				{
-				NumberForm number = Page.Granted("356938035643809", 2, regUrl);
-				GroupsForm form = Page.Groups(number, 2);
-				Page.Click(form, "Продолжить");
-				Page.Find<System.Windows.Forms.Label>(form, "Новости рынков, курсы валют и аналитика");
-				Page.Click(form, "Отправить");
-				Page.Tick(form, "Экономика");
-				Page.Tick(form, "Технологии");
-				Page.Tick(form, "Спорт");
-				Page.Click(form, "Отправить");
-				Page.Tick(form, "Спорт");
-				Page.Click(form, "Отправить");
-				Assert.True(form.IsDisposed);
+					NumberForm number = Page.Granted("356938035643809", 2, regUrl);
+					GroupsForm form = Page.Groups(number, 2);
+					Page.Click(form, "Продолжить");
+					Page.Find<System.Windows.Forms.Label>(form, "Новости рынков, курсы валют и аналитика");
+					Page.Click(form, "Отправить");
+					Page.Tick(form, "Экономика");
+					Page.Tick(form, "Технологии");
+					Page.Tick(form, "Спорт");
+					Page.Click(form, "Отправить");
+					Page.Tick(form, "Спорт");
+					Page.Click(form, "Отправить");
+					Assert.True(form.IsDisposed);
 				});
 
 				Assert.Equal(1, servers.Printed("action=set_groups"));

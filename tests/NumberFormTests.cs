@@ -114,19 +114,19 @@ namespace Tests
 				string regUrl = Page.RegUrl(Imei);
 				Page.Run(boxes, delegate
 				{
-				NumberForm number = Page.Granted(Imei, 3, regUrl);
-				GroupsForm groups = Page.Groups(number, 1);
-				Page.Click(groups, "Продолжить");
-				Page.Tick(groups, "Технологии");
-				Page.Click(groups, "Отправить");
+					NumberForm number = Page.Granted(Imei, 3, regUrl);
+					GroupsForm groups = Page.Groups(number, 1);
+					Page.Click(groups, "Продолжить");
+					Page.Tick(groups, "Технологии");
+					Page.Click(groups, "Отправить");
 
-				QuestionsForm questions = number.Questions_Form;
-				Assert.True(questions.Visible);
-				Page.Tick(questions, "Иногда");
-				Page.Click(questions, "Продолжить");
-				Page.Tick(questions, "Нет");
-				Page.Click(questions, "Продолжить");
-				Assert.True(number.IsDisposed);
+					QuestionsForm questions = number.Questions_Form;
+					Assert.True(questions.Visible);
+					Page.Tick(questions, "Иногда");
+					Page.Click(questions, "Продолжить");
+					Page.Tick(questions, "Нет");
+					Page.Click(questions, "Продолжить");
+					Assert.True(number.IsDisposed);
 				});
 
 				Assert.Equal(1, servers.Printed("recorded groups of " + Imei + ": 9"));

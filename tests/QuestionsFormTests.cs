@@ -19,25 +19,25 @@ namespace Tests
 				string regUrl = Page.RegUrl(Imei);
 				Page.Run(boxes, delegate
 				{
-				NumberForm number = Page.Granted(Imei, 1, regUrl);
-				QuestionsForm form = Page.Questions(number);
-				Page.Find<Label>(form, "Как часто Вы читаете новости?");
-				Page.Click(form, "Продолжить");
-				Page.Tick(form, "Каждый день");
-				Page.Click(form, "Продолжить");
-				Page.Find<Label>(form, "Какие новости Вам интереснее?");
-				Page.Click(form, "Назад");
-				Page.Tick(form, "Иногда");
-				Page.Click(form, "Продолжить");
-				Page.Find<Label>(form, "Удобно ли Вам читать с экрана коммуникатора?");
-				Page.Click(form, "Назад");
-				Page.Tick(form, "Каждый день");
-				Page.Click(form, "Продолжить");
-				Page.Tick(form, "Технологические");
-				Page.Click(form, "Продолжить");
-				Page.Tick(form, "Да");
-				Page.Click(form, "Продолжить");
-				Assert.True(form.IsDisposed);
+					NumberForm number = Page.Granted(Imei, 1, regUrl);
+					QuestionsForm form = Page.Questions(number);
+					Page.Find<Label>(form, "Как часто Вы читаете новости?");
+					Page.Click(form, "Продолжить");
+					Page.Tick(form, "Каждый день");
+					Page.Click(form, "Продолжить");
+					Page.Find<Label>(form, "Какие новости Вам интереснее?");
+					Page.Click(form, "Назад");
+					Page.Tick(form, "Иногда");
+					Page.Click(form, "Продолжить");
+					Page.Find<Label>(form, "Удобно ли Вам читать с экрана коммуникатора?");
+					Page.Click(form, "Назад");
+					Page.Tick(form, "Каждый день");
+					Page.Click(form, "Продолжить");
+					Page.Tick(form, "Технологические");
+					Page.Click(form, "Продолжить");
+					Page.Tick(form, "Да");
+					Page.Click(form, "Продолжить");
+					Assert.True(form.IsDisposed);
 				});
 
 				Assert.Equal(1, servers.Printed("recorded answers of " + Imei + ": 1,4,5"));
