@@ -43,6 +43,10 @@ namespace Tests
 				Assert.Equal("04030201-0605-0807-0A09-0B0C0D0E0F10", number.IMEI);
 				Assert.True(number.Visible);
 
+				// A serial number too long for the buffer: the line gives none, so the device id is read.
+				number = Page.Accept(new string('3', 300));
+				Assert.Equal("04030201-0605-0807-0A09-0B0C0D0E0F10", number.IMEI);
+
 				Environment.SetEnvironmentVariable("DEVICE_ID", null);
 				number = Page.Accept(null);
 				Assert.Null(number.IMEI);

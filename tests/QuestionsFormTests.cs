@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net;
 using System.Windows.Forms;
 using Profile.NET;
 using Xunit;
@@ -46,6 +47,26 @@ namespace Tests
 				Assert.Equal("Пожалуйста, выберите ответ", boxes.Texts[1]);
 				Assert.Equal("Ваши ответы были отправлены на сервер.", boxes.Texts[2]);
 				Assert.StartsWith("Ваш коммуникатор не имеет права", boxes.Texts[3]);
+
+				// The answers cannot be sent: the last question stays until they can, and each answer goes once.
+				boxes = new MessageBoxes();
+				Page.Run(boxes, delegate
+				{
+					QuestionsForm form = Page.Questions(Page.Granted(Imei, 1, regUrl));
+					Page.Tick(form, "Иногда");
+					Page.Click(form, "Продолжить");
+					Page.Tick(form, "Нет");
+					IWebProxy server = WebRequest.DefaultWebProxy;
+					Servers.Stopped();
+					Page.Click(form, "Продолжить");
+					Assert.True(form.Visible);
+					WebRequest.DefaultWebProxy = server;
+					Page.Click(form, "Продолжить");
+					Assert.True(form.IsDisposed);
+				});
+				Assert.Equal(1, servers.Printed("imei=" + Imei + "&a:1=2&a:2=6 HTTP"));
+				Assert.Equal("Ошибка при соединении с сервером", boxes.Texts[1]);
+				Assert.Equal("Ваши ответы были отправлены на сервер.", boxes.Texts[2]);
 			}
 		}
 

@@ -161,8 +161,15 @@ namespace Profile.NET
                             System.Net.WebResponse resp = req.GetResponse();
                             System.IO.Stream stream = resp.GetResponseStream();
                             sr = new System.IO.StreamReader(stream, System.Text.Encoding.UTF8);
-                            string line_read = sr.ReadToEnd();
-                            resp.Close();
+                            string line_read;
+                            try
+                            {
+                                line_read = sr.ReadToEnd();
+                            }
+                            finally
+                            {
+                                resp.Close();
+                            }
                             // The reply is read as repeated "id;name;description;" triples. The
                             // extra ";" gives the last field a terminator, so every IndexOf(";")
                             // below finds one.

@@ -178,9 +178,9 @@ namespace Profile.NET
 					// Опять пишущая чехарда
 					int ans = (int)BitConverter.ToInt32(buf, 40);
 					// Reads the UTF-16 text at the offset and length stored in the buffer, then
-					// cuts it at the first NUL character.
-					s = System.Text.Encoding.Unicode.GetString(buf, ans, err);
-					s = s.Substring(0,s.IndexOf('\0'));
+					// cuts it at the first NUL character; s keeps "11" when either step fails.
+					string text = System.Text.Encoding.Unicode.GetString(buf, ans, err);
+					s = text.Substring(0,text.IndexOf('\0'));
 					// Закрываем line
 					line.Dispose();
 				}

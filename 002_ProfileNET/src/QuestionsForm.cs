@@ -116,6 +116,10 @@ namespace Profile.NET
 					// Returning here skips ShowNextQuestion, so the browser shows no question.
 					return;
 				}
+				finally
+				{
+					response.Close();
+				}
 			}
 			catch(Exception)
 			{
@@ -270,7 +274,12 @@ namespace Profile.NET
 						if(!ShowNextQuestion(CurQuest.next))
 						{
 							// Посылаем отбор на сервер для зерна
-							SendAnswers();
+							if(!SendAnswers())
+							{
+								// The answer is taken again when the user presses Продолжить once more.
+								QuestList.RemoveAt(QuestList.Count - 1);
+								return;
+							}
 
 							MessageBox.Show("Ваши ответы были отправлены на сервер.");
 
@@ -309,7 +318,7 @@ namespace Profile.NET
 		}
 
 		// Посылаем зерно фильтра
-		private void SendAnswers()
+		private bool SendAnswers()
 		{
 
 			// По списку рассмотренных страниц создаем строку запроса
@@ -335,7 +344,9 @@ namespace Profile.NET
 			catch(Exception)
 			{
 				MessageBox.Show("Ошибка при соединении с сервером");
+				return false;
 			}
+			return true;
 		}
 
 		private void QuestionsForm_Closing(object sender, System.ComponentModel.CancelEventArgs e)
