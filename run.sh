@@ -6,10 +6,10 @@
 set -e
 cd "$(dirname "$0")"
 port=${SERVER_PORT:-8765}
-dotnet build 002_ProfileNET/ProfileNET.csproj -nologo -v q
+dotnet build ProfileNET/ProfileNET.csproj -nologo -v q
 dotnet build stubs/Server/Server.csproj -nologo -v q
 mono stubs/Server/bin/Debug/net48/Server.exe "$port" &
 trap "kill $!" EXIT
-cd 002_ProfileNET/bin/Debug/net48
+cd ProfileNET/bin/Debug/net48
 cp license.txt '\windows\license.txt'
 http_proxy=http://127.0.0.1:$port mono ProfileNET.exe
