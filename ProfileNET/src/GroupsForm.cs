@@ -131,11 +131,10 @@ namespace Profile.NET
                         // below allows 20 seconds.
                         req.Timeout = 5000;
                         System.Net.WebResponse resp = req.GetResponse();
-                        System.IO.Stream stream = resp.GetResponseStream();
                         resp.Close();
 
                     }
-                    catch (Exception err)
+                    catch (Exception)
                     {
                         MessageBox.Show("Ошибка при соединении с сервером");
                         return;
@@ -209,7 +208,7 @@ namespace Profile.NET
 
                     }
 
-                    catch (Exception err)
+                    catch (Exception)
                     {
                         MessageBox.Show("Ошибка при соединении с сервером");
                     }

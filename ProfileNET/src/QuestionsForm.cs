@@ -338,7 +338,6 @@ namespace Profile.NET
 
 				// Читаем ответ от сервера
 				WebResponse response = request.GetResponse();
-				Stream strmResponse = response.GetResponseStream();
 				response.Close();
 			}
 			catch(Exception)
